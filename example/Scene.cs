@@ -173,7 +173,7 @@ public static class Scene
 		ground.size = new Vector3(100, 1, 100);
 
 		// Cats, idle along the path
-		float[] catTurns = { 0.1f, 0.2f, 0.6f };
+		float[] catTurns = { 0.1f, 0.2f, 0.9f };
 		for (int i = 0; i < catTurns.Length; ++i)
 		{
 			var cat = Make("Cat" + (i + 1), null, OnPath(catTurns[i]), typeof(Rigidbody));

@@ -34,6 +34,13 @@ namespace Action
 
         public override bool UpdateAction()
         {
+            // Finishes the frame after the closing press, so that press does not also start
+            // something else once the player is free.
+            if (null == m_SpeechBubble)
+            {
+                return true;
+            }
+
             // The text is done once it has scrolled and stopped.
             if (m_ScrollingText.IsScrolling() || !m_TextStarted)
             {
@@ -52,7 +59,6 @@ namespace Action
             if (GameManager.ms_Instance.m_Player.GetComponent<SimpleController>().IsAnyButtonSwitched())
             {
                 CancelAction();
-                return true;
             }
             return false;
         }
