@@ -444,9 +444,7 @@ public class AudioManager : MonoBehaviour
                 {
                     // completely faded-out
                     audioSource.Stop();
-                    // Resets to 1, not to m_StartVolume, so the next plain PlaySound uses full
-                    // volume.
-                    audioSource.volume = 1.0f;
+                    audioSource.volume = audioSourceInfo.m_StartVolume;
                     m_FadeOut.RemoveAt(i);
                     audioSourceInfo.m_FadingOut = false;
                 }

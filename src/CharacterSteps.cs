@@ -40,7 +40,7 @@ public class CharacterSteps : MonoBehaviour
             string soundName = string.Format ("Step{0}", stepIndex);
             AudioManager.ms_Instance.PlaySound (soundName);
             // Alternates between Step1 and Step2.
-            stepIndex = 2 - stepIndex;
+            stepIndex = 3 - stepIndex;
         }
     }
 }

@@ -5,11 +5,10 @@ using UnityEngine;
 /// </summary>
 public class FixedRotation : MonoBehaviour
 {
-	Vector2 m_InitLocalPos = Vector2.zero;
+	Vector3 m_InitLocalPos = Vector3.zero;
 
 	void Start ()
 	{
-		// Only x and y are kept, so the local z offset is dropped from the first frame on.
 		m_InitLocalPos = transform.localPosition;
 	}
 

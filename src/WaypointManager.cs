@@ -37,8 +37,7 @@ public class WaypointManager : MonoBehaviour
 		if (null != m_WaypointTarget)
 		{
 			int pointCount = GetPointCount();
-			// Starts at 1, so a target set to point 0 is never matched but is still cleared.
-			for (int i = 1; i < pointCount; ++i)
+			for (int i = 0; i < pointCount; ++i)
 			{
 				Transform point = GetPoint(i);
 				if (point == m_WaypointTarget)

@@ -15,6 +15,33 @@ static class Play
 		Runner.Frames(Runner.FrameTime);
 	}
 
+	/// <summary>The example's scene past the title and the intro dialog, in the game loop.</summary>
+	public static void StartGame(bool mobile = false)
+	{
+		Load(mobile);
+		Do("press space", "wait 12", "press space", "wait 0.1");
+	}
+
+	/// <summary>A scene of the test's own, for a rule that needs other values than the example's.</summary>
+	public static void Own(System.Action build)
+	{
+		Host.Reset();
+		Host.LoadScene(build);
+		Runner.Frames(Runner.FrameTime);
+	}
+
+	/// <summary>Runs frames until the condition holds; false when it never did.</summary>
+	public static bool Until(System.Func<bool> condition, float seconds)
+	{
+		for (float time = 0; time < seconds; time += Runner.FrameTime)
+		{
+			Host.Frame(Runner.FrameTime);
+			if (condition())
+				return true;
+		}
+		return false;
+	}
+
 	public static void Do(params string[] commands)
 	{
 		foreach (string command in commands)
