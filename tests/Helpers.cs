@@ -15,11 +15,16 @@ static class Play
 		Runner.Frames(Runner.FrameTime);
 	}
 
+	/// <summary>From the start or the last cat caught, walks right to the next cat and validates its pickup line.</summary>
+	public static readonly string[] CatchNextCat = { "press right", "hold right 2.5", "wait 5", "press space", "wait 0.1" };
+
+	public static SimpleController Player => GameManager.ms_Instance.m_Player.GetComponent<SimpleController>();
+
 	/// <summary>The example's scene past the title and the intro dialog, in the game loop.</summary>
 	public static void StartGame(bool mobile = false)
 	{
 		Load(mobile);
-		Do("press space", "wait 12", "press space", "wait 0.1");
+		Do(mobile ? "click StartButton" : "press space", "wait 12", mobile ? "tap" : "press space", "wait 0.1");
 	}
 
 	/// <summary>A scene of the test's own, for a rule that needs other values than the example's.</summary>
