@@ -8,8 +8,6 @@ using Xunit;
 /// </summary>
 public class GameTests
 {
-	static bool Shown(string name) => null != Play.Find<Transform>(name);
-
 	[Fact]
 	public void TitlePlaysItsMusicFreezesThePlayerAndCapsTheScreen()
 	{
@@ -17,15 +15,15 @@ public class GameTests
 		Assert.True(AudioManager.ms_Instance.IsPlayingWithTag("Music"));
 		Assert.True(Play.Find<AudioSource>("MusicTitle").isPlaying);
 		Assert.True(Play.Player.m_FreezeMotion);
-		Assert.True(Shown("PressStart") && Shown("PressExit"));
-		Assert.False(Shown("PressStartTouch") || Shown("StartButton") || Shown("ExitButton"));
+		Assert.True(Play.Shown("PressStart") && Play.Shown("PressExit"));
+		Assert.False(Play.Shown("PressStartTouch") || Play.Shown("StartButton") || Play.Shown("ExitButton"));
 		Assert.Equal((1280, 720), (Screen.width, Screen.height));
 		Play.Do("hold right 1");
 		Assert.Equal(Scene.OnPath(0), Play.Player.transform.position);
 
 		Play.Load(true);
-		Assert.True(Shown("PressStartTouch") && Shown("StartButton") && Shown("ExitButton"));
-		Assert.False(Shown("PressStart"));
+		Assert.True(Play.Shown("PressStartTouch") && Play.Shown("StartButton") && Play.Shown("ExitButton"));
+		Assert.False(Play.Shown("PressStart"));
 	}
 
 	[Fact]
@@ -49,15 +47,15 @@ public class GameTests
 		Assert.True(Play.Find<Animator>("Title").GetBool("fadeout"));
 		Assert.False(Play.Find<Toggle>("French").interactable);
 		Assert.True(Play.Find<AudioSource>("MusicIntro").isPlaying);
-		Assert.False(Shown("PressExit"));
+		Assert.False(Play.Shown("PressExit"));
 		Play.Do("wait 12");
 		Assert.True(Play.Player.m_FreezeMotion);
 		Play.Do("press space", "wait 0.1");
 		Assert.False(Play.Player.m_FreezeMotion);
 		Assert.True(Play.Player.m_WaypointMotion);
 		Assert.True(PointOfInterestManager.ms_Instance.m_Active);
-		Assert.True(Shown("PressExit"));
-		Assert.False(Shown("Title"));
+		Assert.True(Play.Shown("PressExit"));
+		Assert.False(Play.Shown("Title"));
 		Assert.True(Play.Find<AudioSource>("MusicLoop1").isPlaying || Play.Find<AudioSource>("MusicLoop2").isPlaying);
 	}
 
@@ -75,11 +73,11 @@ public class GameTests
 		Assert.Matches("^<color=#ffcc00>So[a-z]+</color>$", text.text);
 		Play.Do("press space", "wait 3");
 		Assert.Equal("<color=#ffcc00>Sorcier</color>, mes 2 chats ont fui !", text.text);
-		Assert.True(Shown("ValidateIcon(Clone)"));
+		Assert.True(Play.Shown("ValidateIcon(Clone)"));
 		Assert.True(Play.Player.m_FreezeMotion);
 		Play.Do("press space", "wait 0.1");
 		Assert.False(text);
-		Assert.False(Shown("ValidateIcon(Clone)"));
+		Assert.False(Play.Shown("ValidateIcon(Clone)"));
 		Assert.False(Play.Player.m_FreezeMotion);
 	}
 

@@ -35,6 +35,17 @@ static class Play
 		Runner.Frames(Runner.FrameTime);
 	}
 
+	/// <summary>Puts the player on a point of the path, as the waypoint target does.</summary>
+	public static void GoTo(int point)
+	{
+		WaypointManager.ms_Instance.m_WaypointTarget = WaypointManager.ms_Instance.m_Waypoints.GetChild(point);
+		Runner.Frames(Runner.FrameTime);
+	}
+
+	public static bool Shown(string name) => null != Find<Transform>(name);
+
+	public static int Variable(GameVariables.E_Var variable) => GameVariables.ms_Instance.GetValueInt(variable);
+
 	/// <summary>Runs frames until the condition holds; false when it never did.</summary>
 	public static bool Until(System.Func<bool> condition, float seconds)
 	{

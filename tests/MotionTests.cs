@@ -18,12 +18,6 @@ public class MotionTests
 		Runner.Frames(Runner.FrameTime);
 	}
 
-	static void GoTo(int point)
-	{
-		WaypointManager.ms_Instance.m_WaypointTarget = WaypointManager.ms_Instance.m_Waypoints.GetChild(point);
-		Runner.Frames(Runner.FrameTime);
-	}
-
 	static bool OffTheRing()
 	{
 		Vector3 p = Play.Player.transform.position;
@@ -55,7 +49,7 @@ public class MotionTests
 		Play.StartGame();
 		foreach (Cat cat in Object.FindObjectsOfType<Cat>())
 			cat.SetState(Cat.E_State.Locked);
-		GoTo(7);
+		Play.GoTo(7);
 		Play.Do("press right");
 		Input.SetKey("right", true);
 		Assert.False(Play.Until(OffTheRing, 4));
@@ -178,12 +172,12 @@ public class MotionTests
 		Vector3 offset = camera.position - player.position;
 		Assert.Equal(7, new Vector2(offset.x, offset.z).magnitude, 3);
 		Assert.True(camera.forward == (lookTarget.position - camera.position).normalized);
-		GoTo(4);
+		Play.GoTo(4);
 		Play.Do("wait 2.5");
 		Assert.Equal(0.5f, Play.Player.m_CameraDistFactor);
 		Assert.Equal(7, camera.position.y, 3);
 		Assert.Equal(3.5f, lookTarget.position.y, 3);
-		GoTo(0);
+		Play.GoTo(0);
 		Play.Do("wait 2.5");
 		Assert.Equal(5, camera.position.y, 3);
 		Assert.Equal(1, Play.Player.m_CameraDistFactor);
@@ -193,7 +187,7 @@ public class MotionTests
 	public void PointOfInterestIgnoresAFastPlayer()
 	{
 		Play.StartGame();
-		GoTo(3);
+		Play.GoTo(3);
 		Play.Do("press right");
 		Input.SetKey("right", true);
 		Assert.False(Play.Until(() => Play.Player.m_CameraDistFactor < 1, 4));
