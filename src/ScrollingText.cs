@@ -249,6 +249,7 @@ public class ScrollingText : MonoBehaviour
 			// text and the search moves on one character.
 			if (varEndIndex < 0 || (subOpenCharIndex > -1 && varEndIndex > subOpenCharIndex))
 			{
+				text += openChar;
 				index = varStartIndex + 1;
 				continue;
 			}
