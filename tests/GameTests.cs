@@ -64,7 +64,7 @@ public class GameTests
 	{
 		Play.Load();
 		Play.Do("click French", "press space");
-		Assert.Equal(1, Object.FindObjectsOfType<ScrollingText>().Length);
+		Assert.Single(Object.FindObjectsOfType<ScrollingText>());
 		RectTransform bubble = Play.Find<ContentSizeFitter>("SpeechBubble(Clone)").transform as RectTransform;
 		Vector3 anchor = Camera.main.WorldToScreenPoint(Play.Find<DialogAnchor>("Mentor").m_Anchor.position);
 		Assert.Equal(new Vector2(anchor.x, anchor.y), (Vector2)bubble.position);

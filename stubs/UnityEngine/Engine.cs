@@ -12,8 +12,7 @@ namespace UnityEngine
 		internal static int ms_FrameCount;
 		public static float deltaTime { get; internal set; }
 		public static float fixedDeltaTime => 0.02f;
-		public static float time => (float)ms_Time;
-		public static int frameCount => ms_FrameCount;
+		internal static int frameCount => ms_FrameCount;
 		internal static void Reset() { ms_Time = 0; ms_FrameCount = 0; deltaTime = 0; }
 	}
 
@@ -71,7 +70,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static void Log(object message) => Console.WriteLine(message);
 		public static void LogFormat(string format, params object[] args) => Console.WriteLine(format, args);
 		public static void LogError(object message) => Console.WriteLine("ERROR: " + message);
 		public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
@@ -92,8 +90,6 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60;
-
 		/// <summary>The enabled camera tagged MainCamera.</summary>
 		public static Camera main
 		{
@@ -109,7 +105,7 @@ namespace UnityEngine
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
 			Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-			float scale = Screen.height * 0.5f / Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) / local.z;
+			float scale = Screen.height * 0.5f / Mathf.Tan(30 * Mathf.Deg2Rad) / local.z;
 			return new Vector3(Screen.width * 0.5f + local.x * scale, Screen.height * 0.5f + local.y * scale, local.z);
 		}
 	}

@@ -21,7 +21,6 @@ namespace UnityEngine
 		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 		public override bool Equals(object other) => other is Vector2 v && x == v.x && y == v.y;
 		public override int GetHashCode() => HashCode.Combine(x, y);
-		public override string ToString() => string.Format("({0:F2}, {1:F2})", x, y);
 	}
 
 	public struct Vector3
@@ -61,7 +60,7 @@ namespace UnityEngine
 		public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n)
 		{
 			float d = Dot(n, n);
-			return d < Mathf.Epsilon ? v : v - n * (Dot(v, n) / d);
+			return d < float.Epsilon ? v : v - n * (Dot(v, n) / d);
 		}
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
@@ -179,7 +178,6 @@ namespace UnityEngine
 			return v + q.w * t + Vector3.Cross(u, t);
 		}
 
-		public override string ToString() => eulerAngles.ToString();
 	}
 
 	public struct Matrix4x4
@@ -219,9 +217,6 @@ namespace UnityEngine
 		public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
 		public static Color white => new Color(1, 1, 1);
 		public static Color black => new Color(0, 0, 0);
-		public static Color red => new Color(1, 0, 0);
-		public static Color yellow => new Color(1, 0.92156863f, 0.015686275f);
-		public override string ToString() => string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
 	}
 
 	public struct Rect
@@ -245,16 +240,13 @@ namespace UnityEngine
 	{
 		public const float Deg2Rad = (float)(Math.PI / 180);
 		public const float Rad2Deg = (float)(180 / Math.PI);
-		public const float Epsilon = float.Epsilon;
 		public static float Abs(float f) => Math.Abs(f);
-		public static int Abs(int i) => Math.Abs(i);
 		public static float Sign(float f) => f >= 0 ? 1 : -1;
 		public static float Min(float a, float b) => a < b ? a : b;
 		public static int Min(int a, int b) => a < b ? a : b;
 		public static float Max(float a, float b) => a > b ? a : b;
 		public static int Max(int a, int b) => a > b ? a : b;
 		public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-		public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
 		public static float Clamp01(float v) => Clamp(v, 0, 1);
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 		public static float SmoothStep(float from, float to, float t)
@@ -288,8 +280,7 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		static System.Random ms_Random = new System.Random();
-		public static void InitState(int seed) { ms_Random = new System.Random(seed); }
+		static readonly System.Random ms_Random = new System.Random();
 		public static float Range(float minInclusive, float maxInclusive) =>
 			minInclusive + ms_Random.Next(0x1000001) / (float)0x1000000 * (maxInclusive - minInclusive);
 		public static int Range(int minInclusive, int maxExclusive) =>

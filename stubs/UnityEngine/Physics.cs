@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
+	public enum QueryTriggerInteraction { Ignore = 1 }
 
 	public struct RaycastHit
 	{
@@ -96,7 +96,6 @@ namespace UnityEngine
 		public Vector3 velocity;
 		public Vector3 angularVelocity;
 		public float drag;
-		public float angularDrag = 0.05f;
 		public bool useGravity = true;
 		public bool isKinematic;
 
@@ -124,7 +123,6 @@ namespace UnityEngine
 			if (useGravity)
 				velocity += Physics.gravity * dt;
 			velocity *= Mathf.Clamp01(1 - drag * dt);
-			angularVelocity *= Mathf.Clamp01(1 - angularDrag * dt);
 			transform.position += velocity * dt;
 			float angle = angularVelocity.magnitude * dt * Mathf.Rad2Deg;
 			if (angle > 0)
