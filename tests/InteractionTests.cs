@@ -61,8 +61,8 @@ public class InteractionTests
 	{
 		Play.StartGame();
 		Vector3 point = WaypointManager.ms_Instance.m_Waypoints.GetChild(6).position;
-		Talk("Far", point + new Vector3(0, 0, -3), "far");
 		Talk("Near", point + new Vector3(0, 0, 1), "near");
+		Talk("Far", point + new Vector3(0, 0, -3), "far");
 		Play.GoTo(6);
 		Play.Do("wait 0.1", "press space", "wait 1");
 		Assert.Equal("near", Bubble());
