@@ -20,7 +20,16 @@ namespace UnityEngine
 		public bool enabled = true;
 		public bool isTrigger;
 
-		public Rigidbody attachedRigidbody => transform.GetRootComponent<Rigidbody>();
+		public Rigidbody attachedRigidbody
+		{
+			get
+			{
+				for (Transform t = transform; null != t; t = t.parent)
+					if (null != t.GetComponent<Rigidbody>())
+						return t.GetComponent<Rigidbody>();
+				return null;
+			}
+		}
 
 		// World shape: a segment widened by a radius, or an axis-aligned box.
 		internal virtual void GetShape(out Vector3 a, out Vector3 b, out float radius) { a = b = transform.position; radius = 0; }
@@ -31,20 +40,6 @@ namespace UnityEngine
 			Vector3 s = transform.lossyScale;
 			float m = Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.z));
 			return withY ? Mathf.Max(m, Mathf.Abs(s.y)) : m;
-		}
-	}
-
-	static class TransformLookup
-	{
-		internal static T GetRootComponent<T>(this Transform transform) where T : Component
-		{
-			for (Transform t = transform; null != t; t = t.parent)
-			{
-				T found = t.GetComponent<T>();
-				if (null != found)
-					return found;
-			}
-			return null;
 		}
 	}
 
