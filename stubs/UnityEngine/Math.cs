@@ -15,7 +15,7 @@ namespace UnityEngine
 		public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
 		public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
 		public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-		public static bool operator ==(Vector2 a, Vector2 b) { float dx = a.x - b.x, dy = a.y - b.y; return dx * dx + dy * dy < 9.99999944E-11f; }
+		public static bool operator ==(Vector2 a, Vector2 b) => (Vector3)a == (Vector3)b;
 		public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
 		public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
 		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
@@ -35,40 +35,44 @@ namespace UnityEngine
 		public static Vector3 right => new Vector3(1, 0, 0);
 		public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
 		public Vector3 normalized { get { Vector3 v = this; v.Normalize(); return v; } }
-		public void Normalize() { float m = magnitude; this = m > 1E-05f ? this / m : zero; }
+		// A vector equal to zero (see ==) has no direction: it stays zero.
+		public void Normalize() { this = this == zero ? zero : this / magnitude; }
 		public void Scale(Vector3 s) { x *= s.x; y *= s.y; z *= s.z; }
 		public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 		public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 		public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 		public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-		public static float Angle(Vector3 from, Vector3 to)
-		{
-			float d = (float)Math.Sqrt(Dot(from, from) * Dot(to, to));
-			return d < 1E-15f ? 0 : (float)(Math.Acos(Mathf.Clamp(Dot(from, to) / d, -1, 1)) * Mathf.Rad2Deg);
-		}
+		// Degrees whose cosine is the dot product of the two directions; 0 when either is zero.
+		public static float Angle(Vector3 from, Vector3 to) => from == zero || to == zero ? 0
+			: (float)(Math.Acos(Mathf.Clamp(Dot(from.normalized, to.normalized), -1, 1)) * Mathf.Rad2Deg);
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 		public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
 		{
 			t = Mathf.Clamp01(t);
-			Vector3 axis = Cross(a, b);
+			Vector3 axis = Cross(a.normalized, b.normalized);
 			float angle = Angle(a, b);
 			float length = Mathf.Lerp(a.magnitude, b.magnitude, t);
-			if (axis.magnitude < 1E-06f || angle < 1E-03f)
+			if (axis == zero && angle < 90)
 				return Lerp(a, b, t).normalized * length;
+			if (axis == zero)
+			{
+				// Opposite directions: turn about the up axis made perpendicular to a, else about right.
+				axis = ProjectOnPlane(up, a);
+				if (axis == zero)
+					axis = right;
+			}
 			return Quaternion.AngleAxis(angle * t, axis) * a.normalized * length;
 		}
-		public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n)
-		{
-			float d = Dot(n, n);
-			return d < float.Epsilon ? v : v - n * (Dot(v, n) / d);
-		}
+		// v less its part along the normal; a zero normal leaves v as it is.
+		public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) => v - n.normalized * Dot(v, n.normalized);
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
 		public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
 		public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
 		public static Vector3 operator *(float d, Vector3 a) => a * d;
 		public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-		public static bool operator ==(Vector3 a, Vector3 b) { Vector3 d = a - b; return Dot(d, d) < 9.99999944E-11f; }
+		// Equal when less than a ten-thousandth of a unit apart.
+		public static bool operator ==(Vector3 a, Vector3 b) => Distance(a, b) < 1E-04f;
 		public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 		public override bool Equals(object other) => other is Vector3 v && x == v.x && y == v.y && z == v.z;
 		public override int GetHashCode() => HashCode.Combine(x, y, z);
@@ -112,7 +116,6 @@ namespace UnityEngine
 				}
 				return new Vector3(Wrap360(ex * Mathf.Rad2Deg), Wrap360(ey * Mathf.Rad2Deg), Wrap360(ez * Mathf.Rad2Deg));
 			}
-			set { this = Euler(value); }
 		}
 
 		static float Wrap360(float a) { a %= 360; if (a < 0) a += 360; return a >= 360 ? 0 : a; }
@@ -230,10 +233,8 @@ namespace UnityEngine
 
 	public struct Ray
 	{
-		Vector3 m_Origin, m_Direction;
-		public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
-		public Vector3 origin => m_Origin;
-		public Vector3 direction => m_Direction;
+		public Vector3 origin { get; set; }
+		public Vector3 direction { get; set; }
 	}
 
 	public static class Mathf
@@ -249,26 +250,15 @@ namespace UnityEngine
 		public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
 		public static float Clamp01(float v) => Clamp(v, 0, 1);
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-		public static float SmoothStep(float from, float to, float t)
-		{
-			t = Clamp01(t);
-			t = -2 * t * t * t + 3 * t * t;
-			return to * t + from * (1 - t);
-		}
-		public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0, length);
-		public static float DeltaAngle(float current, float target)
-		{
-			float delta = Repeat(target - current, 360);
-			return delta > 180 ? delta - 360 : delta;
-		}
-		public static float MoveTowards(float current, float target, float maxDelta) =>
-			Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
+		// Lerp with t eased by the Hermite curve 3t² - 2t³, flat at both ends.
+		public static float SmoothStep(float from, float to, float t) { t = Clamp01(t); return Lerp(from, to, t * t * (3 - 2 * t)); }
+		// The shortest turn from current to target, in [-180, 180].
+		public static float DeltaAngle(float current, float target) => (float)Math.IEEERemainder(target - current, 360);
+		// Turns by at most maxDelta the shortest way; within reach it returns the target itself.
 		public static float MoveTowardsAngle(float current, float target, float maxDelta)
 		{
 			float delta = DeltaAngle(current, target);
-			if (-maxDelta < delta && delta < maxDelta)
-				return target;
-			return MoveTowards(current, current + delta, maxDelta);
+			return Abs(delta) <= maxDelta ? target : current + Sign(delta) * maxDelta;
 		}
 		public static int FloorToInt(float f) => (int)Math.Floor(f);
 		public static float Sqrt(float f) => (float)Math.Sqrt(f);

@@ -15,7 +15,7 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1;
+		[SerializeField] float m_Volume = 1;
 		public float pitch = 1;
 		public float panStereo;
 		public bool loop;
@@ -23,6 +23,7 @@ namespace UnityEngine
 		[System.NonSerialized] public float time;
 		bool m_Playing;
 
+		public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
 		public bool isPlaying => m_Playing;
 
 		public void Play() { m_Playing = null != clip; time = 0; }
@@ -32,7 +33,8 @@ namespace UnityEngine
 		{
 			if (!m_Playing)
 				return;
-			time += deltaTime;
+			// The clip plays at pitch times real time.
+			time += deltaTime * pitch;
 			if (time >= clip.length)
 			{
 				if (loop)

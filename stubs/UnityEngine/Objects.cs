@@ -61,7 +61,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform => m_Transform;
-		public bool activeSelf => m_ActiveSelf;
 		public bool activeInHierarchy => m_ActiveSelf && (null == m_Transform.parent || m_Transform.parent.gameObject.activeInHierarchy);
 		public void SetActive(bool value) => Host.SetActive(this, value);
 

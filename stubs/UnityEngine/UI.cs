@@ -10,24 +10,18 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 
-	public abstract class UnityEventBase
-	{
-		public abstract void RemoveAllListeners();
-	}
-
-	public class UnityEvent : UnityEventBase
+	public class UnityEvent
 	{
 		List<UnityAction> m_Listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) => m_Listeners.Add(call);
-		public override void RemoveAllListeners() => m_Listeners.Clear();
+		public void RemoveAllListeners() => m_Listeners.Clear();
 		public void Invoke() { foreach (UnityAction call in m_Listeners.ToArray()) call(); }
 	}
 
-	public class UnityEvent<T0> : UnityEventBase
+	public class UnityEvent<T0>
 	{
 		List<UnityAction<T0>> m_Listeners = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) => m_Listeners.Add(call);
-		public override void RemoveAllListeners() => m_Listeners.Clear();
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in m_Listeners.ToArray()) call(arg0); }
 	}
 }
