@@ -12,6 +12,22 @@ public class TransformHelpers
 			return;
 		}
 
+		// Scaled first: the pivot below reads the parent's new scale.
+		if (useScale)
+		{
+			var selectedLocalScale = selectedTransform.localScale;
+			var targetScale = targetTransform.lossyScale;
+
+			// A zero component of the child's local scale makes this divide to infinity.
+			var targetLocalScale = new Vector3()
+			{
+				x = targetScale.x / selectedLocalScale.x,
+				y = targetScale.y / selectedLocalScale.y,
+				z = targetScale.z / selectedLocalScale.z,
+			};
+			selectedTransformParent.localScale = targetLocalScale;
+		}
+
 		// The parent is moved and turned so that the child ends up with the target's world pose.
 		var invLocalRot = Quaternion.Inverse(selectedTransform.localRotation);
 		var targetRot = targetTransform.rotation * invLocalRot;
@@ -27,20 +43,5 @@ public class TransformHelpers
 		// not the parent's.
 		selectedTransformParent.position = pivot;
 		selectedTransformParent.rotation = targetRot;
-
-		if (useScale)
-		{
-			var selectedLocalScale = selectedTransform.localScale;
-			var targetScale = targetTransform.lossyScale;
-
-			// A zero component of the child's local scale makes this divide to infinity.
-			var targetLocalScale = new Vector3()
-			{
-				x = targetScale.x / selectedLocalScale.x,
-				y = targetScale.y / selectedLocalScale.y,
-				z = targetScale.z / selectedLocalScale.z,
-			};
-			selectedTransformParent.localScale = targetLocalScale;
-		}
 	}
 }

@@ -105,6 +105,13 @@ public class ToolTests
 		TransformHelpers.AdjustParentTransform(deep.parent, target);
 		Assert.True(target.position == deep.parent.position);
 		Assert.Equal(45, deep.parent.eulerAngles.y, 2);
+		// With its scale too: the child lands on the target at the target's scale.
+		Transform scaled = Make("Scaled", new GameObject("Parent").transform).transform;
+		scaled.parent.localScale = new Vector3(2, 2, 2);
+		scaled.localPosition = new Vector3(1, 0, 0);
+		target.localScale = new Vector3(3, 3, 3);
+		TransformHelpers.AdjustParentTransform(scaled, target, true);
+		Assert.True(target.position == scaled.position && target.lossyScale == scaled.lossyScale);
 	}
 
 	[Fact]
