@@ -35,6 +35,13 @@ public class CatTests
 		Play.Do("press right", "hold right 1", "wait 1");
 		Assert.InRange(Vector3.Distance(cat.transform.position, Play.Player.transform.position), 2.9f, 5.1f);
 		Assert.NotEqual(where, cat.transform.position);
+
+		// Only an idle cat is caught: neither this following one again nor a locked one.
+		Cat locked = Play.Find<Cat>("Cat3");
+		locked.SetState(Cat.E_State.Locked);
+		cat.OnCaught();
+		locked.OnCaught();
+		Assert.Equal((Cat.E_State.Locked, 1), (locked.m_State, Play.Variable(GameVariables.E_Var.NUM_CATS_CAUGHT)));
 	}
 
 	[Fact]
@@ -85,8 +92,12 @@ public class CatTests
 		Play.Do(Play.CatchNextCat);
 		Play.Do(Play.CatchNextCat);
 		SpellManager.ms_Instance.UnlockSpell("Wind");
+		// Only following cats are delivered: an idle one at home's edge, out of the player's reach, is not.
+		Cat idle = Play.Find<Cat>("Cat3");
+		idle.transform.position = Play.Find<CatDelivery>("CatHome").transform.position + new Vector3(0, 0, -4);
 		Play.GoTo(6);
 		Play.Do("wait 2");
+		Assert.Equal(Cat.E_State.Idle, idle.m_State);
 		Assert.Equal(2, CatManager.ms_Instance.GetNumCatsDelivered());
 		Assert.Equal(Cat.E_State.Delivered, Play.Find<Cat>("Cat1").m_State);
 		AudioSource purr = Play.Find<AudioSource>("CatPurr");

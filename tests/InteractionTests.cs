@@ -57,13 +57,23 @@ public class InteractionTests
 	}
 
 	[Fact]
-	public void NearestInteractionTakesThePress()
+	public void NearestInteractionTakesThePressButNoneStartsWhileThePlayerIsFrozen()
 	{
 		Play.StartGame();
 		Vector3 point = WaypointManager.ms_Instance.m_Waypoints.GetChild(6).position;
-		Talk("Near", point + new Vector3(0, 0, 1), "near");
 		Talk("Far", point + new Vector3(0, 0, -3), "far");
+		Talk("Near", point + new Vector3(0, 0, 1), "near");
+		Talk("Middle", point + new Vector3(0, 0, 2), "middle");
 		Play.GoTo(6);
+		Play.Do("wait 0.1");
+		// A press seen in the frame the player gets frozen starts nothing.
+		Input.SetKey("space", true);
+		Runner.Frames(Runner.FrameTime);
+		GameManager.ms_Instance.FreezePlayer();
+		Input.SetKey("space", false);
+		Play.Do("wait 1");
+		Assert.Null(Bubble());
+		GameManager.ms_Instance.UnfreezePlayer();
 		Play.Do("wait 0.1", "press space", "wait 1");
 		Assert.Equal("near", Bubble());
 	}
@@ -91,12 +101,18 @@ public class InteractionTests
 		Assert.Equal(0.8f, effect.main.startColor.color.g);
 		Assert.True(Play.Player.m_FreezeMotion);
 		Assert.False(Play.Find<Button>("SpellWind").interactable);
-		Play.Do("wait 3.1");
+		Play.Do("wait 2.9");
+		Assert.True(Play.Player.m_FreezeMotion);
+		Play.Do("wait 0.2");
 		Assert.False(Play.Player.m_FreezeMotion);
 		Assert.False(effect.isEmitting);
 
+		// The wind spot answers the wind spell only.
+		SpellManager.ms_Instance.UnlockSpell("Light");
 		Play.GoTo(5);
-		Play.Do("click SpellWind");
+		Play.Do("click SpellLight");
+		Assert.False(Play.Find<AudioSource>("SpellEffect").isPlaying);
+		Play.Do("wait 3.1", "click SpellWind");
 		Assert.True(Play.Find<AudioSource>("SpellEffect").isPlaying);
 		Play.Do("wait 3.1", "click SpellWind");
 		Assert.False(Play.Find<AudioSource>("SpellEffect").isPlaying);

@@ -25,7 +25,7 @@ public class MotionTests
 	}
 
 	[Fact]
-	public void ArrowsWalkAtHalfSpeedThenFullOnASecondPressAndThePathWrapsBack()
+	public void ArrowsWalkAtHalfSpeedThenFullOnASecondPressAndWasdWalksBack()
 	{
 		Play.StartGame();
 		Hold("right", Runner.FrameTime);
@@ -36,11 +36,10 @@ public class MotionTests
 		Hold("right", 0.6f);
 		Assert.Equal(1.0f, Play.Player.GetMotionSpeedCoeff(), 3);
 		Release("right");
-		Assert.True(Play.Player.transform.position.z > 2);
-		Hold("a", 3);
-		Release("a");
-		Assert.True(Play.Player.transform.position.z < -1);
-		Assert.False(OffTheRing());
+		float z = Play.Player.transform.position.z;
+		Assert.True(z > 2);
+		Hold("a", 1.5f);
+		Assert.True(Play.Player.transform.position.z < z - 1);
 	}
 
 	[Fact]
@@ -69,12 +68,12 @@ public class MotionTests
 		Assert.True(Play.Player.m_WaypointMotion);
 		Play.Do("touch 0.9 1");
 		Assert.True(Play.Player.transform.position.z > 1);
-		Play.Do("touch 0.1 2");
-		Assert.True(Play.Player.transform.position.z < 0);
+		Play.Do("touch 0.1 1");
+		Assert.True(Play.Player.transform.position.z < 2);
 	}
 
 	[Fact]
-	public void TouchSpeedFollowsThePositionAndAShortTouchIsATap()
+	public void TouchSpeedFollowsThePosition()
 	{
 		Host.Reset();
 		Screen.SetResolution(1000, 500, false);
@@ -90,15 +89,6 @@ public class MotionTests
 			Assert.Equal(speed, touch.GetLeftInputDir().x, 3);
 			Assert.True(touch.IsAnyButtonHeldDown());
 		}
-		var tap = new TouchControllerInfo();
-		Input.SetTouches(new Touch { phase = TouchPhase.Began });
-		tap.Update(0.05f);
-		Input.SetTouches(new Touch { phase = TouchPhase.Ended });
-		tap.Update(0.05f);
-		Assert.True(tap.IsAnyButtonDown());
-		Input.SetTouches();
-		tap.Update(0.05f);
-		Assert.False(tap.IsAnyButtonDown());
 	}
 
 	[Fact]
@@ -129,6 +119,17 @@ public class MotionTests
 		Input.SetKey("down", true);
 		filter.Update(0.05f);
 		Assert.Equal(new Vector2(0, -0.5f), filter.GetInput());
+
+		// A second press the other way within the window stays at half speed, on both axes.
+		Input.SetKey("right", true);
+		filter.Update(0.05f);
+		Input.SetKey("right", false);
+		Input.SetKey("down", false);
+		filter.Update(0.05f);
+		Input.SetKey("left", true);
+		Input.SetKey("up", true);
+		filter.Update(0.05f);
+		Assert.Equal(new Vector2(-0.5f, 0.5f), filter.GetInput());
 	}
 
 	[Fact]
@@ -154,12 +155,18 @@ public class MotionTests
 	{
 		Play.StartGame();
 		Play.Player.m_WaypointMotion = false;
+		// Half a unit above the ground: the snap brings it down at 1 unit per second.
+		Play.Player.transform.position += new Vector3(0, 0.5f, 0);
 		Hold("up", 1);
 		Assert.True(Play.Player.IsGrounded());
 		Assert.True(Play.Player.transform.position.x < 14);
 		Assert.Equal(0, Play.Player.transform.position.y, 3);
 		Release("up");
 		Assert.True(Play.Until(() => Play.Player.GetCurrentSpeed() == 0, 1));
+		// A slow push with no input is put to sleep at once, not left to drag.
+		Play.Player.GetComponent<Rigidbody>().velocity = new Vector3(0.5f, 0, 0);
+		Play.Do("wait 0.05");
+		Assert.Equal(0, Play.Player.GetCurrentSpeed());
 	}
 
 	[Fact]

@@ -25,16 +25,26 @@ public class SoundTests
 		audio.StopSoundWithTag("Music");
 		Assert.False(audio.IsPlayingWithTag("Music"));
 
-		audio.SetVolumeFactor("Step1", 0.5f);
 		audio.SetPitch("Step1", 1.5f);
 		audio.SetStereoPan("Step1", -1);
-		Assert.Equal((0.5f, 1.5f, -1.0f), (Sound("Step1").volume, Sound("Step1").pitch, Sound("Step1").panStereo));
+		Assert.Equal((1.5f, -1.0f), (Sound("Step1").pitch, Sound("Step1").panStereo));
 
 		// Purr: 10 to 80 units from home; the player starts about 21.2 away.
 		Play.Do("wait 0.1");
 		Assert.Equal(1 - (15 * Mathf.Sqrt(2) - 10) / 70, Sound("CatPurr").volume, 3);
 
 		Assert.True(Play.Until(() => Sound("Birds").isPlaying, 8.1f));
+
+		// The volume factor scales the sound's scene volume.
+		AudioSource quiet = null;
+		Play.Own(() =>
+		{
+			quiet = new GameObject("Quiet", typeof(AudioSource)).GetComponent<AudioSource>();
+			quiet.transform.SetParent(new GameObject("AudioManager", typeof(AudioManager)).transform, false);
+			quiet.volume = 0.8f;
+		});
+		AudioManager.ms_Instance.SetVolumeFactor("Quiet", 0.5f);
+		Assert.Equal(0.4f, quiet.volume);
 	}
 
 	[Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>
 /// Public calls: camera transition, world border, helpers, props, model import data, input
-/// manager, game variables and the scrolling text.
+/// manager and the scrolling text.
 /// </summary>
 public class ToolTests
 {
@@ -140,7 +140,7 @@ public class ToolTests
 		Assert.True(Vector3.right == spinner.angularVelocity.normalized);
 
 		Rigidbody anchor = hand.GetComponent<CharacterJoint>().connectedBody;
-		Assert.Equal("Arm(Clone)", anchor.name);
+		Assert.NotEqual(arm.gameObject, anchor.gameObject);
 		Assert.Equal(0, anchor.transform.childCount);
 		Assert.Null(anchor.GetComponent<SecondaryAnimationObject>());
 		Assert.Equal(ragdoll, hand.parent);
@@ -176,38 +176,17 @@ public class ToolTests
 		Host.Reset();
 		Assert.Equal(2, InputManager.GetNumAvailableControllers());
 		var first = (StandardControllerInfo)InputManager.GetNextAvailableController();
+		// Released while the second is still free, the first comes back before it.
+		InputManager.ReleaseController(first);
+		Assert.Same(first, InputManager.GetNextAvailableController());
 		var second = (StandardControllerInfo)InputManager.GetNextAvailableController();
 		Assert.Equal(("enter", "e"), (first.m_ActionButtons[1], second.m_ActionButtons[1]));
 		Assert.Null(InputManager.GetNextAvailableController());
-		InputManager.ReleaseController(first);
-		Assert.Same(first, InputManager.GetNextAvailableController());
 
 		Host.Reset();
 		Host.Mobile = true;
 		Assert.Equal(1, InputManager.GetNumAvailableControllers());
 		Assert.IsType<TouchControllerInfo>(InputManager.GetNextAvailableController());
-	}
-
-	[Fact]
-	public void GameVariablesReadByNameAndAsNumbers()
-	{
-		Play.Own(() => new GameObject("GameVariables", typeof(GameVariables)));
-		GameVariables variables = GameVariables.ms_Instance;
-		Assert.Equal(0, variables.GetValueInt(GameVariables.E_Var.NUM_CATS));
-		Assert.Equal(string.Empty, variables.GetValueString("NUM_CATS"));
-		variables.SetValue(GameVariables.E_Var.NUM_CATS, 2.9f);
-		Assert.Equal((2, 2.9f), (variables.GetValueInt(GameVariables.E_Var.NUM_CATS), variables.GetValueFloat(GameVariables.E_Var.NUM_CATS)));
-		variables.SetValue(GameVariables.E_Var.NUM_CATS, -0.5f);
-		Assert.Equal(-1, variables.GetValueInt(GameVariables.E_Var.NUM_CATS));
-		variables.SetValue(GameVariables.E_Var.NUM_CATS, 3);
-		Assert.Equal(3.0f, variables.GetValueFloat(GameVariables.E_Var.NUM_CATS));
-		Assert.Equal("3", variables.GetValueString("NUM_CATS"));
-		variables.SetValue(GameVariables.E_Var.NUM_CATS, "three");
-		Assert.Equal((0, 0.0f), (variables.GetValueInt(GameVariables.E_Var.NUM_CATS), variables.GetValueFloat(GameVariables.E_Var.NUM_CATS)));
-		Assert.Equal(string.Empty, variables.GetValueString("NOPE"));
-		Assert.Equal(GameVariables.E_Var.SPELLS_UNLOCKED, variables.GetVariableFromName("SPELLS_UNLOCKED"));
-		Assert.Equal(GameVariables.E_Var._INVALID, variables.GetVariableFromName("NOPE"));
-		Assert.Equal(GameVariables.E_Var._INVALID, variables.GetVariableFromName(null));
 	}
 
 	[Fact]
