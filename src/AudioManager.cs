@@ -149,7 +149,8 @@ public class AudioManager : MonoBehaviour
                     }
                 }
                 
-                // start new sound
+                // start new sound, ending a fade-out left from an earlier switch
+                RemoveFromFadeOut (audioSourceInfo);
                 if (crossFadeTime > 0.0f)
                 {
                     // setup fade in for new sound

@@ -80,7 +80,8 @@ public class CameraTransition : MonoBehaviour
             }
             else
             {
-                m_TransitionTimer = m_Duration;
+                // Kept above zero so a zero or negative duration cuts on the next frame.
+                m_TransitionTimer = Mathf.Max (m_Duration, float.Epsilon);
                 m_StartPosition = transform.position;
                 m_StartRotation = transform.rotation;
                 m_StartFog = RenderSettings.fogDensity;

@@ -70,8 +70,8 @@ public class Cat : MonoBehaviour
     void FixedUpdate()
     {
         // A running pickup action freezes following; the cat stays put until the action reports
-        // done.
-        if (m_FollowTarget != null && !m_ActionInProgress)
+        // done. A jump moves the cat itself.
+        if (m_FollowTarget != null && !m_ActionInProgress && m_State != E_State.Jump)
         {
             // Get target position 
             float targetYAngle = m_FollowTarget.eulerAngles.y + m_FollowAngleDeg;
@@ -210,19 +210,19 @@ public class Cat : MonoBehaviour
 
     float GetTargetAngle()
     {
-        return transform.localEulerAngles.y;
+        return transform.eulerAngles.y;
     }
 
     float GetAngleInternal()
     {
-        return m_Visuals.localEulerAngles.y;
+        return m_Visuals.eulerAngles.y;
     }
 
     void SetAngleInternal(float angle)
     {
-        Vector3 euler = m_Visuals.localEulerAngles;
+        Vector3 euler = m_Visuals.eulerAngles;
         euler.y = angle;
-        m_Visuals.localEulerAngles = euler;
+        m_Visuals.eulerAngles = euler;
     }
 
     /// <summary>

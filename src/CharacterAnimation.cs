@@ -108,19 +108,19 @@ public class CharacterAnimation : MonoBehaviour
 
     float GetTargetAngle()
     {
-        return transform.localEulerAngles.y;
+        return transform.eulerAngles.y;
     }
 
     float GetAngleInternal()
     {
-        return m_Visuals.localEulerAngles.y;
+        return m_Visuals.eulerAngles.y;
     }
 
     void SetAngleInternal(float angle)
     {
-        Vector3 euler = m_Visuals.localEulerAngles;
+        Vector3 euler = m_Visuals.eulerAngles;
         euler.y = angle;
-        m_Visuals.localEulerAngles = euler;
+        m_Visuals.eulerAngles = euler;
     }
 
     public void StartAction(E_Action action)

@@ -9,8 +9,8 @@ public class InputManager : MonoBehaviour
     static ArrayList ms_UsedControllers;
 
     /// <summary>
-    /// Runs on the first call to any accessor, not at load, so Application.isMobilePlatform is read
-    /// at runtime.
+    /// Runs on the first call to any accessor or the first Update, not at load, so
+    /// Application.isMobilePlatform is read at runtime.
     /// </summary>
     private static void InitInputs()			// This has to be called dynamically at runtime.
     {
@@ -91,6 +91,7 @@ public class InputManager : MonoBehaviour
 
     void Update()
     {
+        InitInputs();
         // Update the state of all used controllers.
         foreach (ControllerInfo controller in ms_UsedControllers)
         {

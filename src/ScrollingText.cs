@@ -377,6 +377,7 @@ public class ScrollingText : MonoBehaviour
 			// Bad tag opener
 			if (innerCloseCharIndex < 0)
 			{
+				text += rawText[tagCharIndex];
 				index = tagCharIndex + 1;
 				continue;
 			}

@@ -19,7 +19,7 @@ public class SpellEffect : MonoBehaviour
 		SphereCollider sphere = GetComponent<SphereCollider>();
 		// Only the x scale is used, so the range is treated as a circle in the XZ plane.
 		m_Radius = transform.lossyScale.x * sphere.radius;
-		m_Offset = transform.TransformVector(Vector3.Scale(sphere.center, transform.lossyScale));
+		m_Offset = transform.TransformVector(sphere.center);
 	}
 
 	void Update()

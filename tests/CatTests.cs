@@ -59,15 +59,20 @@ public class CatTests
 		Assert.InRange(Vector3.Distance(start, cat.transform.position), 0.39f, 0.41f);
 		Assert.Equal(1, cat.GetComponentInChildren<Animator>().GetFloat("forward"), 3);
 		Assert.True(Play.Until(() => cat.IsSitting(), 3));
-		Assert.Equal(cat.transform.localEulerAngles.y, cat.m_Visuals.localEulerAngles.y, 1);
-		cat.StopFollowing();
+		Assert.Equal(0, MathHelpers.NormalizeAngle180(cat.m_Visuals.eulerAngles.y - cat.transform.eulerAngles.y), 1);
 
+		// A following cat holds its crouch, not pulled toward its slot, now farther away.
+		cat.StartFollowing(GameManager.ms_Instance.m_Player.transform, 8, 180, 1, true);
 		Vector3 target = cat.transform.position + new Vector3(4, 1, 3);
 		cat.JumpToTarget(target);
+		Vector3 crouch = cat.transform.position;
+		Runner.Frames(0.1f);
+		Assert.Equal(crouch, cat.transform.position);
 		float top = 0;
 		Assert.True(Play.Until(() => { top = Mathf.Max(top, cat.transform.position.y); return cat.m_State == Cat.E_State.Locked; }, 5));
 		Assert.Equal(target, cat.transform.position);
 		Assert.True(top > 2.5f);
+		cat.StopFollowing();
 
 		cat.SetState(Cat.E_State.Idle);
 		Assert.True(cat.GetComponent<SphereCollider>().enabled);

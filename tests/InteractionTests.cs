@@ -116,6 +116,22 @@ public class InteractionTests
 		Assert.True(Play.Find<AudioSource>("SpellEffect").isPlaying);
 		Play.Do("wait 3.1", "click SpellWind");
 		Assert.False(Play.Find<AudioSource>("SpellEffect").isPlaying);
+
+		// A scaled spot's range is around its off-centre sphere: 2 x (0, 0, 2) ahead of it.
+		var spot = new GameObject("LightSpot");
+		spot.SetActive(false);
+		spot.transform.localScale = new Vector3(2, 2, 2);
+		spot.transform.position = WaypointManager.ms_Instance.m_Waypoints.GetChild(2).position - new Vector3(0, 0, 4);
+		var sphere = spot.AddComponent<SphereCollider>();
+		sphere.isTrigger = true;
+		sphere.center = new Vector3(0, 0, 2);
+		var lightSpot = spot.AddComponent<SpellEffect>();
+		lightSpot.m_Spell = E_Spell.Light;
+		lightSpot.m_Action = spot.AddComponent<Action.Action>();
+		spot.SetActive(true);
+		Play.GoTo(2);
+		Play.Do("wait 3.1", "click SpellLight");
+		Assert.True(Play.Find<AudioSource>("SpellEffect").isPlaying);
 	}
 
 	[Fact]

@@ -216,7 +216,7 @@ public class MotionTests
 		Assert.True(dust.isEmitting);
 		Assert.InRange(animator.GetFloat("speed"), 0.95f, 1.0f);
 		Transform visuals = Play.Player.GetComponent<CharacterAnimation>().m_Visuals;
-		Assert.Equal(Play.Player.transform.localEulerAngles.y, visuals.localEulerAngles.y, 1);
+		Assert.Equal(0, MathHelpers.NormalizeAngle180(visuals.eulerAngles.y - Play.Player.transform.eulerAngles.y), 1);
 		Release("right");
 		Play.Do("wait 1.5");
 		Assert.True(animator.GetBool("idle"));

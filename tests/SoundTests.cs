@@ -63,6 +63,12 @@ public class SoundTests
 		Play.Do("wait 1.1");
 		Assert.False(Sound("MusicTitle").isPlaying);
 		Assert.Equal(1, Sound("MusicIntro").volume);
+		// Switched back to while it still fades out, a sound fades in and stays.
+		audio.PlaySoundWithTag("MusicTitle", "Music", 1);
+		Play.Do("wait 0.5");
+		audio.PlaySoundWithTag("MusicIntro", "Music", 1);
+		Play.Do("wait 2.5");
+		Assert.True(audio.IsPlayingWithTag("Music"));
 
 		audio.FadeIn("SpellCast", 1);
 		audio.FadeOut("SpellCast", 1);

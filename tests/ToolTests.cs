@@ -42,6 +42,14 @@ public class ToolTests
 		Assert.Equal(target.position, transition.transform.position);
 		Assert.Equal(0.5f, RenderSettings.fogDensity);
 		Assert.False(transition.IsInProgress());
+
+		// A zero duration cuts to the target.
+		target.position = new Vector3(0, 0, 10);
+		transition.m_TransformTarget = target;
+		transition.m_Duration = 0;
+		Play.Do("wait 0.1");
+		Assert.Equal(target.position, transition.transform.position);
+		Assert.False(transition.IsInProgress());
 	}
 
 	[Fact]
@@ -173,7 +181,13 @@ public class ToolTests
 	[Fact]
 	public void InputManagerHandsOutControllersInOrderAndReleasedOnesFirst()
 	{
-		Host.Reset();
+		// Its frames run without error before any controller is asked for.
+		var log = new System.IO.StringWriter();
+		System.IO.TextWriter output = System.Console.Out;
+		System.Console.SetOut(log);
+		Play.Own(() => new GameObject("InputManager", typeof(InputManager)));
+		System.Console.SetOut(output);
+		Assert.Equal("", log.ToString());
 		Assert.Equal(2, InputManager.GetNumAvailableControllers());
 		var first = (StandardControllerInfo)InputManager.GetNextAvailableController();
 		// Released while the second is still free, the first comes back before it.
