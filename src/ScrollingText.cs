@@ -263,10 +263,10 @@ public class ScrollingText : MonoBehaviour
 		}
 
 		// Final text
-		int finalExtraLegth = rawText.Length - index;
-		if (finalExtraLegth > 0)
+		int finalExtraLength = rawText.Length - index;
+		if (finalExtraLength > 0)
 		{
-			text += rawText.Substring(index, finalExtraLegth);
+			text += rawText.Substring(index, finalExtraLength);
 		}
 
 		return text;
@@ -414,10 +414,10 @@ public class ScrollingText : MonoBehaviour
 		}
 
 		// Final extra text
-		int finalExtraLegth = rawText.Length - index;
-		if (finalExtraLegth > 0)
+		int finalExtraLength = rawText.Length - index;
+		if (finalExtraLength > 0)
 		{
-			text += rawText.Substring(index, finalExtraLegth);
+			text += rawText.Substring(index, finalExtraLength);
 		}
 
 		return text;
@@ -439,27 +439,27 @@ public class ScrollingText : MonoBehaviour
 		foreach (HtmlTag tag in m_Tags)
 		{
 			// Check opening tag moves
-			int openTodo = 0;
+			int openOffset = 0;
 			foreach (HtmlTag newTag in newTags)
 			{
 				if (newTag.m_FirstCharIndex < tag.m_FirstCharIndex)
 				{
-					openTodo -= newTag.m_OpeningText.Length;
+					openOffset -= newTag.m_OpeningText.Length;
 				}
 			}
-			tag.m_FirstCharIndex += openTodo;
-			tag.m_LastCharIndex += openTodo;
+			tag.m_FirstCharIndex += openOffset;
+			tag.m_LastCharIndex += openOffset;
 
 			// Check close tag moves
-			int closeTodo = 0;
+			int closeOffset = 0;
 			foreach (HtmlTag newTag in newTags)
 			{
 				if (newTag.m_LastCharIndex < tag.m_FirstCharIndex)
 				{
-					closeTodo -= newTag.m_ClosingText.Length;
-					tag.m_FirstCharIndex += closeTodo;
-					tag.m_LastCharIndex += closeTodo;
-					closeTodo = 0;
+					closeOffset -= newTag.m_ClosingText.Length;
+					tag.m_FirstCharIndex += closeOffset;
+					tag.m_LastCharIndex += closeOffset;
+					closeOffset = 0;
 				}
 			}
 
