@@ -251,9 +251,9 @@ public class SimpleController : MonoBehaviour
 					// time when it does, the deceleration time when it reverses. Example:
 					// acceleration time 0.5 s at 60 fps gives at most 1/0.5 × 1/60 ≈ 0.033 change
 					// per frame.
-					float dirDeltaSign = Mathf.Sign(dirX) == Mathf.Sign(prevDirX) ? m_AccelerationTime : m_DecelerationTime;
-					float deltaTimeX = 1 / dirDeltaSign * Time.deltaTime;
-					deltaX = Mathf.Min(Mathf.Abs(deltaX), deltaTimeX) * Mathf.Sign(deltaX);
+					float rampTime = Mathf.Sign(dirX) == Mathf.Sign(prevDirX) ? m_AccelerationTime : m_DecelerationTime;
+					float maxDeltaX = 1 / rampTime * Time.deltaTime;
+					deltaX = Mathf.Min(Mathf.Abs(deltaX), maxDeltaX) * Mathf.Sign(deltaX);
 					leftDir.x = prevDirX + deltaX;
 				}
 
@@ -281,10 +281,10 @@ public class SimpleController : MonoBehaviour
 		{
 			// Vertical change since start, plus the extra offset, raises both the look target and
 			// the camera so the view follows slopes.
-			float dero = transform.position.y - m_HeightStart + m_CameraHeightOffset;
+			float heightOffset = transform.position.y - m_HeightStart + m_CameraHeightOffset;
 
 			Vector3 targetPos = m_CameraTarget.position;
-			targetPos.y += dero;
+			targetPos.y += heightOffset;
 
 			Vector3 dir = transform.position - targetPos;
 			dir.Normalize();
@@ -295,7 +295,7 @@ public class SimpleController : MonoBehaviour
 			// units from the character on the line away from the target.
 			float radius = axisHeightOut.magnitude * m_CameraDistFactor;
 			Vector3 camPos = transform.position + dir * radius;
-			camPos.y = m_CameraPosOffset.y + dero;
+			camPos.y = m_CameraPosOffset.y + heightOffset;
 
 			Camera.main.transform.position = camPos;
 		}
@@ -360,10 +360,10 @@ public class SimpleController : MonoBehaviour
 		{
 			// Ground height plus the hover height the capsule should sit at, found from the hit
 			// distance below its centre.
-			float deltaHeight = capsulePos.y + m_Capsule.center.y - info.distance;
+			float targetHeight = capsulePos.y + m_Capsule.center.y - info.distance;
 
 			// Clamp height interpolation speed
-			float offsetHeight = deltaHeight - capsulePos.y;
+			float offsetHeight = targetHeight - capsulePos.y;
 			float maxHeight = m_CapsuleSnapMaxSpeed * Time.fixedDeltaTime;
 			// The snap step per physics tick is limited, e.g. 1 unit/s at 0.02 s gives at most
 			// 0.02 units, so steps are climbed smoothly.
