@@ -36,11 +36,11 @@ public class KeyboardAxisFilter : AxisFilter
 				{
 					if (m_RepeatTimer.x > 0 && m_RepeatDir.x == axisSign)
 					{
-						m_Input.x = 1 * axisSign;
+						m_Input.x = ControllerInfo.INPUT_AXIS_VALUE_FAST * axisSign;
 					}
 					else
 					{
-						m_Input.x = 0.5f * axisSign;
+						m_Input.x = ControllerInfo.INPUT_AXIS_VALUE_SLOW * axisSign;
 					}
 				}
 				else if (Mathf.Sign(m_LastInput.x) != axisSign)
@@ -83,11 +83,11 @@ public class KeyboardAxisFilter : AxisFilter
 				{
 					if (m_RepeatTimer.y > 0 && m_RepeatDir.y == axisSign)
 					{
-						m_Input.y = 1 * axisSign;
+						m_Input.y = ControllerInfo.INPUT_AXIS_VALUE_FAST * axisSign;
 					}
 					else
 					{
-						m_Input.y = 0.5f * axisSign;
+						m_Input.y = ControllerInfo.INPUT_AXIS_VALUE_SLOW * axisSign;
 					}
 				}
 				else if (Mathf.Sign(m_LastInput.y) != axisSign)

@@ -108,25 +108,19 @@ public class TouchControllerInfo : ControllerInfo
 					float axisSign = Mathf.Sign(axisX);
 					axisX = Mathf.Abs(axisX);
 
-					float minSpeed = 0.5f;
-					float maxSpeed = 1f;
-
-					float minSpeedPos = m_MinSpeedPosition;
-					float maxSpeedPos = m_MaxSpeedPosition;
-
 					float speed;
-					if (axisX <= minSpeedPos)
+					if (axisX <= m_MinSpeedPosition)
 					{
-						speed = minSpeed;
+						speed = INPUT_AXIS_VALUE_SLOW;
 					}
-					else if (axisX >= maxSpeedPos)
+					else if (axisX >= m_MaxSpeedPosition)
 					{
-						speed = maxSpeed;
+						speed = INPUT_AXIS_VALUE_FAST;
 					}
 					else
 					{
-						float speedCoeff = (axisX - minSpeedPos) / (maxSpeedPos - minSpeedPos);
-						speed = minSpeed + speedCoeff * (maxSpeed - minSpeed);
+						float speedCoeff = (axisX - m_MinSpeedPosition) / (m_MaxSpeedPosition - m_MinSpeedPosition);
+						speed = INPUT_AXIS_VALUE_SLOW + speedCoeff * (INPUT_AXIS_VALUE_FAST - INPUT_AXIS_VALUE_SLOW);
 					}
 
 					m_AxisInput.x = speed * axisSign;
