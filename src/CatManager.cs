@@ -21,11 +21,10 @@ public class CatManager : MonoBehaviour
         UpdateUI();
 
         // Purr distance sound
-        Transform catTransform = m_CatDeliveryPoint;
         Transform playerTransform = GameManager.ms_Instance.m_Player.transform;
         // Purr volume depends on the player's distance to the delivery point, between 10 and 80
         // units.
-        AudioManager.ms_Instance.FadeFromDistance("CatPurr", catTransform, playerTransform, m_PurrDistMin, m_PurrDistMax);
+        AudioManager.ms_Instance.FadeFromDistance("CatPurr", m_CatDeliveryPoint, playerTransform, m_PurrDistMin, m_PurrDistMax);
     }
 	
     void UpdateUI()

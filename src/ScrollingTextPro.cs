@@ -42,11 +42,8 @@ public class ScrollingTextPro : ScrollingText
 
     protected override int[] GetLineInfo()
     {
-        {
-            var textComponent = GetText();
-            // Make sure we've updated the mesh and text and info.
-            textComponent.ForceMeshUpdate();
-        }
+        // Make sure we've updated the mesh and text and info.
+        GetText().ForceMeshUpdate();
         TMP_TextInfo info = GetText().textInfo;
         TMP_LineInfo[] aLineInfo = info.lineInfo;
         int nLineCount = info.lineCount;

@@ -25,9 +25,9 @@ public class Translation : MonoBehaviour
 			int languageIndex = ( int ) language;
 			if( m_Translations.Length > languageIndex )
 			{
-				var translation = m_Translations[( int ) language];
+				var translation = m_Translations[languageIndex];
 				if( null != translation )
-					return m_Translations[( int ) language];
+					return translation;
 			}
 		}
 		return string.Empty;

@@ -110,7 +110,7 @@ public class WaypointManager : MonoBehaviour
 				else
 				{
 					m_PlayerPathIndex = nextPathIndex;
-					nextPathIndex = (nextPathIndex == (numPoints - 1)) ? 0 : ++nextPathIndex;
+					nextPathIndex = (nextPathIndex == (numPoints - 1)) ? 0 : nextPathIndex + 1;
 				}
 				pos1 = GetPoint(nextPathIndex);
 
@@ -134,7 +134,7 @@ public class WaypointManager : MonoBehaviour
 					}
 					else
 					{
-						nextPathIndex = (nextPathIndex == (numPoints - 1)) ? 0 : ++nextPathIndex;
+						nextPathIndex = (nextPathIndex == (numPoints - 1)) ? 0 : nextPathIndex + 1;
 					}
 					pos1 = GetPoint(nextPathIndex);
 					Vector3 nextSegmentVec = pos1.position - playerPos;
