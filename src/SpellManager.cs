@@ -258,8 +258,8 @@ public class SpellManager : MonoBehaviour
 		// Play effect.
 		CharacterAnimation playerAnim = GameManager.ms_Instance.m_Player.GetComponent<CharacterAnimation>();
 		playerAnim.StartAction(CharacterAnimation.E_Action.Spell);
-		var colorOverLifetime = playerAnim.m_SpellEffect.main;
-		colorOverLifetime.startColor = spellData.m_EffectColor; 
+		var mainModule = playerAnim.m_SpellEffect.main;
+		mainModule.startColor = spellData.m_EffectColor; 
 		playerAnim.m_SpellEffect.Play();
 
 		// Each cast freezes the player; the cooldown in Update lifts that freeze after 3 seconds.

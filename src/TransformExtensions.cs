@@ -91,12 +91,12 @@ public static class TransformExtensions
             return rect;
         }
 
-        var unscaledPos = transform.rect;
+        var unscaledRect = transform.rect;
         // Size is scaled by local scale and the canvas scale factor; parent scales between are not
         // applied.
-        rect.size = Vector2.Scale(unscaledPos.size, transform.localScale * canvas.scaleFactor);
+        rect.size = Vector2.Scale(unscaledRect.size, transform.localScale * canvas.scaleFactor);
         // Assigned after size because setting center depends on the size already being set.
-        rect.center = camera.WorldToScreenPoint(transform.TransformPoint(unscaledPos.center));
+        rect.center = camera.WorldToScreenPoint(transform.TransformPoint(unscaledRect.center));
         return rect;
     }
 
