@@ -9,7 +9,7 @@ public class StandardControllerInfo : ControllerInfo
 	public AxisFilter m_LeftAxis;
 	public AxisFilter m_RightAxis;
 
-	public string[] m_ActionButtons = new string[6];
+	public string[] m_ActionButtons = new string[(int)E_Button._COUNT];
 
 	public override void Update(float deltaTime)
 	{
