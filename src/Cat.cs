@@ -24,6 +24,7 @@ public class Cat : MonoBehaviour
     }
 
     public Transform m_Visuals;
+    private float m_VisualsAngle;
 
 	// Use this for initialization
 	void Awake()
@@ -65,6 +66,7 @@ public class Cat : MonoBehaviour
         // Make sure physics is synced up with animations
         if (m_State == E_State.Locked)
             LockInternal();
+        m_VisualsAngle = m_Visuals.eulerAngles.y;
 	}
 
     void FixedUpdate()
@@ -215,7 +217,8 @@ public class Cat : MonoBehaviour
 
     float GetAngleInternal()
     {
-        return m_Visuals.eulerAngles.y;
+        // The world yaw last set, before the root turned and took its visuals child along.
+        return m_VisualsAngle;
     }
 
     void SetAngleInternal(float angle)
@@ -223,6 +226,7 @@ public class Cat : MonoBehaviour
         Vector3 euler = m_Visuals.eulerAngles;
         euler.y = angle;
         m_Visuals.eulerAngles = euler;
+        m_VisualsAngle = angle;
     }
 
     /// <summary>

@@ -21,6 +21,7 @@ public class CharacterAnimation : MonoBehaviour
         m_CharacterAnimator = GetComponentInChildren<Animator>();
         m_SimpleController = GetComponent<SimpleController>();
         m_CharacterSteps = GetComponent<CharacterSteps>();
+        m_VisualsAngle = m_Visuals.eulerAngles.y;
 	}
 	
 	// Update is called once per frame
@@ -113,7 +114,8 @@ public class CharacterAnimation : MonoBehaviour
 
     float GetAngleInternal()
     {
-        return m_Visuals.eulerAngles.y;
+        // The world yaw last set, before the root turned and took its visuals child along.
+        return m_VisualsAngle;
     }
 
     void SetAngleInternal(float angle)
@@ -121,6 +123,7 @@ public class CharacterAnimation : MonoBehaviour
         Vector3 euler = m_Visuals.eulerAngles;
         euler.y = angle;
         m_Visuals.eulerAngles = euler;
+        m_VisualsAngle = angle;
     }
 
     public void StartAction(E_Action action)
@@ -181,6 +184,7 @@ public class CharacterAnimation : MonoBehaviour
     private const float m_MaxOrbitRotSpeed = 1200.0f;    
 
     public Transform m_Visuals;
+    private float m_VisualsAngle;
 
     private Animator m_CharacterAnimator;
     private SimpleController m_SimpleController;

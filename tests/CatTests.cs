@@ -52,9 +52,13 @@ public class CatTests
 		Assert.True(cat.IsSitting());
 		cat.SetState(Cat.E_State.Locked);
 		Assert.False(cat.GetComponent<SphereCollider>().enabled);
+		float yaw = cat.m_Visuals.eulerAngles.y;
 		cat.StartFollowing(GameManager.ms_Instance.m_Player.transform, 4, 180, 1, true);
 		Vector3 start = cat.transform.position;
 		Runner.Frames(0.02f);
+		// The root faces the player at once, 18° off; its visuals turn from where they were, at 400 deg/s.
+		Assert.True(cat.transform.eulerAngles.y - yaw > 18);
+		Assert.Equal(400 / 60f, MathHelpers.NormalizeAngle180(cat.m_Visuals.eulerAngles.y - yaw), 2);
 		Assert.True(cat.IsWalking());
 		Assert.InRange(Vector3.Distance(start, cat.transform.position), 0.39f, 0.41f);
 		Assert.Equal(1, cat.GetComponentInChildren<Animator>().GetFloat("forward"), 3);

@@ -207,6 +207,14 @@ public class MotionTests
 		Play.StartGame();
 		Animator animator = Play.Player.GetComponentInChildren<Animator>();
 		ParticleSystem dust = Play.Find<ParticleSystem>("Dust");
+		Transform visuals = Play.Player.GetComponent<CharacterAnimation>().m_Visuals;
+		// The root turns from 180 to 337.5 in one frame; its visuals turn max(400, 800 × 157.5 / 180) / 60 =
+		// 11.667° of it that frame, and the tilt goes a third of the way to 1.
+		Play.Do("wait 1");
+		Input.SetKey("right", true);
+		Assert.True(Play.Until(() => Play.Player.transform.eulerAngles.y > 337, 0.1f));
+		Assert.Equal(191.667f, visuals.eulerAngles.y, 2);
+		Assert.InRange(animator.GetFloat("tilt"), 0.3f, 0.4f);
 		Hold("right", 1);
 		Assert.True(animator.GetBool("walk"));
 		Assert.InRange(animator.GetFloat("speed"), 0.45f, 0.55f);
@@ -215,7 +223,6 @@ public class MotionTests
 		Hold("right", 1);
 		Assert.True(dust.isEmitting);
 		Assert.InRange(animator.GetFloat("speed"), 0.95f, 1.0f);
-		Transform visuals = Play.Player.GetComponent<CharacterAnimation>().m_Visuals;
 		Assert.Equal(0, MathHelpers.NormalizeAngle180(visuals.eulerAngles.y - Play.Player.transform.eulerAngles.y), 1);
 		Release("right");
 		Play.Do("wait 1.5");
